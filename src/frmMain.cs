@@ -40,6 +40,10 @@ namespace TimeTrackerNet {
 		private int CurrentProjectID = -1;
 		private DataSet TasksDataSet;
 		private int CurrentTaskID = -1;
+		private string TimedProjectName;
+		private int TimedProjectID;
+		private string TimedTaskName;
+		private int TimedTaskID;
 		private System.Windows.Forms.ComboBox cboProjects;
 		private System.Windows.Forms.ComboBox cboTasks;
 		private System.Windows.Forms.Button btnStartStop;
@@ -282,6 +286,7 @@ namespace TimeTrackerNet {
 																				   this.menuItem6,
 																				   this.cmiRefresh,
 																				   this.menuItem9});
+			this.cmEdit.Popup += new System.EventHandler(this.cmEdit_Popup);
 			// 
 			// menuItem1
 			// 
@@ -370,6 +375,9 @@ namespace TimeTrackerNet {
 		}
 
 		private void mnuReport_Click(object sender, System.EventArgs e) {
+			frmReport fr = new frmReport();
+			fr.ConnectionString = this.DatabaseConnectionString;
+			fr.ShowDialog(this);
 		}
 
 		private void mnuStart_Click(object sender, System.EventArgs e) {
@@ -406,6 +414,8 @@ namespace TimeTrackerNet {
 			Y = this.Location.Y;
 			FormMinimsed=false;
 			FormChangeDetected=false;
+			// Read the file again, so that settings saved by frmConfig are kept.
+			this.ConfigXML.Load(this.UserAppDataPath + "\\" + this.UserFilesArray[0]);
 
 			if (this.WindowState == FormWindowState.Minimized) {
 				FormMinimsed = true;
@@ -463,6 +473,7 @@ namespace TimeTrackerNet {
 				this.CurrentProjectID = Convert.ToInt32(this.cboProjects.SelectedValue);
 				this.cboTasks.Enabled = true;
 				this.LoadTaskList(this.CurrentProjectID);
+				this.btnStartStop.Enabled = false;
 				if (this.TimerEnabled) {
 					this.StopTimer();
 				}
@@ -550,13 +561,46 @@ namespace TimeTrackerNet {
 			}	
 		}
 
+		private void cmEdit_Popup(object sender, System.EventArgs e) {
+			// Mono opens the menu before MouseUp, so Edit and Delete are set here as well.
+			this.cmiEdit.Enabled = ((ComboBox)this.cmEdit.SourceControl).SelectedIndex > 0;
+			this.cmiDelete.Enabled = this.cmiEdit.Enabled;
+		}
+
 		private void cmiEdit_Click(object sender, System.EventArgs e) {
+			// Both lists share this menu, so the list it was opened on is the one renamed.
+			ComboBox cbo = (ComboBox)this.cmEdit.SourceControl;
+			string strNewName = Microsoft.VisualBasic.Interaction.InputBox("New name:", "Edit", cbo.Text, -1, -1);
+			if (strNewName.Trim() == string.Empty) {
+				MessageBox.Show("New " + (cbo == this.cboProjects ? "Project" : "Task") + " Name cannot be blank.", "Data Validation Error", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
+				return;
+			}
+			if (cbo == this.cboProjects) {
+				this.ExecuteNonQuery(@"UPDATE Projects SET ProjectName=? WHERE ProjectID=?", strNewName, cbo.SelectedValue);
+			}
+			else {
+				this.ExecuteNonQuery(@"UPDATE Tasks SET TaskName=? WHERE TaskID=?", strNewName, cbo.SelectedValue);
+			}
+			this.ReloadLists(Convert.ToInt32(this.cboProjects.SelectedValue), Convert.ToInt32(this.cboTasks.SelectedValue));
 		}
 
 		private void cmiDelete_Click(object sender, System.EventArgs e) {
+			if (this.TimerEnabled) {
+				this.StopTimer();
+			}
+			// A deleted row is only made inactive, so its recorded time stays.
+			if (this.cmEdit.SourceControl == this.cboProjects) {
+				this.ExecuteNonQuery(@"UPDATE Projects SET Active=No WHERE ProjectID=?", this.cboProjects.SelectedValue);
+				this.ReloadLists(0, 0);
+			}
+			else {
+				this.ExecuteNonQuery(@"UPDATE Tasks SET Active=No WHERE TaskID=?", this.cboTasks.SelectedValue);
+				this.ReloadLists(Convert.ToInt32(this.cboProjects.SelectedValue), 0);
+			}
 		}
 
 		private void cmiRefresh_Click(object sender, System.EventArgs e) {
+			this.ReloadLists(Convert.ToInt32(this.cboProjects.SelectedValue), Convert.ToInt32(this.cboTasks.SelectedValue));
 		}
 
 		#region " Timer related routines "
@@ -606,6 +650,10 @@ namespace TimeTrackerNet {
 			this.lblElapseTime.Text = this.ElapseTime.ToString() + " Hr";
 			this.TimerEnabled = true;
 			this.EnableDisableTimerRelatedItems();
+			this.TimedProjectName = this.cboProjects.Text;
+			this.TimedProjectID = Convert.ToInt32(this.cboProjects.SelectedValue);
+			this.TimedTaskName = this.cboTasks.Text;
+			this.TimedTaskID = Convert.ToInt32(this.cboTasks.SelectedValue);
 		}
 		
 		private void StopTimer() {
@@ -621,12 +669,12 @@ namespace TimeTrackerNet {
 			// runs are dropped without asking.
 			if (ElapseTime >= this.MinElapseTime) {
 				frmTimeEntry fte = new frmTimeEntry();
-				fte.ProjectName = this.cboProjects.Text;
-				// The IDs come from the current combobox selections, so this reads whatever
-				// project and task are selected at the moment StopTimer runs.
-				fte.ProjectID = (int)this.cboProjects.SelectedValue;
-				fte.TaskName = this.cboTasks.Text;
-				fte.TaskID = (int)this.cboTasks.SelectedValue;
+				fte.ProjectName = this.TimedProjectName;
+				// The project and task are those that StartTimer kept, so a run stopped by
+				// choosing another project or task is recorded for the one that was timed.
+				fte.ProjectID = this.TimedProjectID;
+				fte.TaskName = this.TimedTaskName;
+				fte.TaskID = this.TimedTaskID;
 				fte.ElapsedTime = this.ElapseTime;
 				fte.AllowActualTimeModification = this.blnAllowActualTimeModification;
 				fte.ConnectionString = this.DatabaseConnectionString;
@@ -731,8 +779,11 @@ namespace TimeTrackerNet {
 			foreach (string Filename in UserFilesArray) {
 				strFileFromPath = this.ApplicationDirectory + "\\" + Filename;
 				strFileToPath = this.UserAppDataPath + "\\" + Filename;
+				// An existing user file is kept as it is.
+				if (File.Exists(strFileToPath)) {
+					continue;
+				}
 				try {
-					// Overwrite is false, so an existing user file is kept as it is.
 					File.Copy(strFileFromPath, strFileToPath, false);
 					//set file attributes to normal
 					File.SetAttributes(strFileToPath, FileAttributes.Normal);
@@ -839,6 +890,19 @@ namespace TimeTrackerNet {
 			cboTasks.ValueMember = "TaskID";
 		}
 
+		private void ExecuteNonQuery(string strSQL, params object[] Values) {
+			OleDbConnection cn = new OleDbConnection(this.DatabaseConnectionString);
+			cn.Open();
+			OleDbCommand cmd = new OleDbCommand(strSQL, cn);
+			foreach (object Value in Values) {
+				cmd.Parameters.AddWithValue("?", Value);
+			}
+			cmd.ExecuteNonQuery();
+			cn.Close();
+			cmd.Dispose();
+			cn.Dispose();
+		}
+
 		private void AddNewTask(int ProjectID, string TaskName) {
 			// ProjectID must be added before TaskName to match the positional placeholders.
 			string strSQL = @"INSERT INTO Tasks (ProjectID, TaskName, Active) VALUES(?, ?, Yes)";
@@ -900,6 +964,27 @@ namespace TimeTrackerNet {
 			cboTasks.SelectedIndex = cboTasks.FindString(strNewTaskName);
 			this.CurrentTaskID = Convert.ToInt32(cboTasks.SelectedValue);
 			this.btnStartStop.Enabled = true;
+		}
+
+		private void ReloadLists(int ProjectID, int TaskID) {
+			// Reads both lists again and chooses the given project and task where they are still
+			// active, else the placeholder.
+			this.GetProjectsDataSet();
+			this.cboProjects.DataSource = this.ProjectsDataSet.Tables[0].DefaultView;
+			this.cboProjects.SelectedValue = ProjectID;
+			if (this.cboProjects.SelectedIndex < 0) {
+				this.cboProjects.SelectedIndex = 0;
+			}
+			this.CurrentProjectID = Convert.ToInt32(this.cboProjects.SelectedValue);
+			this.cboTasks.Enabled = this.CurrentProjectID > 0;
+			this.LoadTaskList(this.CurrentProjectID);
+			this.cboTasks.SelectedValue = TaskID;
+			if (this.cboTasks.SelectedIndex < 0) {
+				this.cboTasks.SelectedIndex = 0;
+			}
+			this.CurrentTaskID = Convert.ToInt32(this.cboTasks.SelectedValue);
+			this.btnStartStop.Enabled = this.CurrentTaskID > 0;
+			this.UpdateAppTitle();
 		}
 
 		private void UpdateAppTitle(){
