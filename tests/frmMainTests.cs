@@ -271,7 +271,7 @@ namespace TimeTrackerNet.Tests {
 			ListView Report = null;
 			Answer(d => { Report = (ListView)d.Controls.Find("lvwReport", true)[0]; d.Close(); });
 			Click(f, "mnuReport_Click");
-			Assert.Equal(1, Report.Items.Count);
+			Assert.Single(Report.Items);
 			Assert.Equal("Code", Report.Items[0].SubItems[1].Text);
 			Assert.Equal("0.4000", Report.Items[0].SubItems[2].Text);
 			f.Close();
