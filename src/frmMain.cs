@@ -859,11 +859,15 @@ namespace TimeTrackerNet {
 			OleDbConnection cn = new OleDbConnection(this.DatabaseConnectionString);
 			cn.Open();
 			OleDbCommand cmd = new OleDbCommand(strSQL, cn);
-			cmd.Parameters.AddWithValue("@ProjectName", ProjectName);
-			cmd.ExecuteNonQuery();
-			cn.Close();
-			cmd.Dispose();
-			cn.Dispose();
+			try {
+				cmd.Parameters.AddWithValue("@ProjectName", ProjectName);
+				cmd.ExecuteNonQuery();
+			}
+			finally {
+				cn.Close();
+				cmd.Dispose();
+				cn.Dispose();
+			}
 		}
 		#endregion
 
@@ -894,13 +898,17 @@ namespace TimeTrackerNet {
 			OleDbConnection cn = new OleDbConnection(this.DatabaseConnectionString);
 			cn.Open();
 			OleDbCommand cmd = new OleDbCommand(strSQL, cn);
-			foreach (object Value in Values) {
-				cmd.Parameters.AddWithValue("?", Value);
+			try {
+				foreach (object Value in Values) {
+					cmd.Parameters.AddWithValue("?", Value);
+				}
+				cmd.ExecuteNonQuery();
 			}
-			cmd.ExecuteNonQuery();
-			cn.Close();
-			cmd.Dispose();
-			cn.Dispose();
+			finally {
+				cn.Close();
+				cmd.Dispose();
+				cn.Dispose();
+			}
 		}
 
 		private void AddNewTask(int ProjectID, string TaskName) {
@@ -909,12 +917,16 @@ namespace TimeTrackerNet {
 			OleDbConnection cn = new OleDbConnection(this.DatabaseConnectionString);
 			cn.Open();
 			OleDbCommand cmd = new OleDbCommand(strSQL, cn);
-			cmd.Parameters.AddWithValue("@ProjectID", ProjectID);
-			cmd.Parameters.AddWithValue("@TaskName", TaskName);
-			cmd.ExecuteNonQuery();
-			cn.Close();
-			cmd.Dispose();
-			cn.Dispose();
+			try {
+				cmd.Parameters.AddWithValue("@ProjectID", ProjectID);
+				cmd.Parameters.AddWithValue("@TaskName", TaskName);
+				cmd.ExecuteNonQuery();
+			}
+			finally {
+				cn.Close();
+				cmd.Dispose();
+				cn.Dispose();
+			}
 		}
 
 		#endregion
@@ -1011,11 +1023,13 @@ namespace TimeTrackerNet {
 			if (ConfigXML.SelectSingleNode("/TimeTrackerNet")==null) {
 				//config file is entirely corrupt, treat as new user and return
 				this.NewUser=true;
+				File.Copy(this.ApplicationDirectory + "\\" + this.UserFilesArray[0], ConfigFilename, true);
 				return;
 			}
 			if (ConfigXML.SelectSingleNode("/TimeTrackerNet/Startup")==null) {
 				//config file is entirely corrupt, treat as new user and return
 				this.NewUser=true;
+				File.Copy(this.ApplicationDirectory + "\\" + this.UserFilesArray[0], ConfigFilename, true);
 				return;
 			}
 			XmlNode node;

@@ -160,15 +160,19 @@ namespace TimeTrackerNet {
 			OleDbConnection cn = new OleDbConnection(this.ConnectionString);
 			cn.Open();
 			OleDbCommand cmd = new OleDbCommand(strSQL, cn);
-			cmd.Parameters.AddWithValue("@ProjectID", this.ProjectID);
-			cmd.Parameters.AddWithValue("@TaskID", this.TaskID);
-			cmd.Parameters.AddWithValue("@EntryDate", DateTime.Today);
-			cmd.Parameters.AddWithValue("@ElapsedTime", this.ElapsedTime);
-			cmd.Parameters.AddWithValue("@ActualTime", ActualTime);
-			cmd.ExecuteNonQuery();
-			cn.Close();
-			cmd.Dispose();
-			cn.Dispose();
+			try {
+				cmd.Parameters.AddWithValue("@ProjectID", this.ProjectID);
+				cmd.Parameters.AddWithValue("@TaskID", this.TaskID);
+				cmd.Parameters.AddWithValue("@EntryDate", DateTime.Today);
+				cmd.Parameters.AddWithValue("@ElapsedTime", this.ElapsedTime);
+				cmd.Parameters.AddWithValue("@ActualTime", ActualTime);
+				cmd.ExecuteNonQuery();
+			}
+			finally {
+				cn.Close();
+				cmd.Dispose();
+				cn.Dispose();
+			}
 			this.DialogResult = DialogResult.OK;
 		}
 	}

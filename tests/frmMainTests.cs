@@ -156,7 +156,7 @@ namespace TimeTrackerNet.Tests {
 		}
 
 		[Fact]
-		public void ARunStoppedByChoosingAnotherTaskIsSavedForTheTimedOne() {
+		public void ARunStoppedByChoosingAnotherTaskOrProjectIsSavedForTheTimedOne() {
 			frmMain f = StartWithTasks();
 			Click(f, "btnStartStop_Click");
 			Tick(f, 4);
@@ -165,12 +165,17 @@ namespace TimeTrackerNet.Tests {
 			Choose(f, Tasks(f), 2);
 			Assert.False((bool)Get(f, "TimerEnabled"));
 			Assert.True(ReadOnly);
-			DataTable dt = Query("SELECT Projects.ProjectName, Tasks.TaskName, ElapsedTime, ActualTime FROM (TimeEntries INNER JOIN Projects ON TimeEntries.ProjectID = Projects.ProjectID) INNER JOIN Tasks ON TimeEntries.TaskID = Tasks.TaskID");
-			Assert.Equal(1, dt.Rows.Count);
+			Click(f, "btnStartStop_Click");
+			Tick(f, 4);
+			Answer(d => Press(d, "btnSave"));
+			Choose(f, Projects(f), 2);
+			DataTable dt = Query("SELECT Projects.ProjectName, Tasks.TaskName, ElapsedTime, ActualTime FROM (TimeEntries INNER JOIN Projects ON TimeEntries.ProjectID = Projects.ProjectID) INNER JOIN Tasks ON TimeEntries.TaskID = Tasks.TaskID ORDER BY EntryID");
+			Assert.Equal(2, dt.Rows.Count);
 			Assert.Equal("Build", dt.Rows[0][0]);
 			Assert.Equal("Code", dt.Rows[0][1]);
 			Assert.Equal(0.2, Convert.ToDouble(dt.Rows[0][2]), 4);
 			Assert.Equal(0.2, Convert.ToDouble(dt.Rows[0][3]), 4);
+			Assert.Equal("Test", dt.Rows[1][1]);
 			f.Close();
 		}
 
