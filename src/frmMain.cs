@@ -409,8 +409,7 @@ namespace TimeTrackerNet {
 			bool FormChangeDetected;
 			string strFilename;
 
-			Point P = this.Location;
-			X = P.X;
+			X = this.Location.X;
 			Y = this.Location.Y;
 			FormMinimsed=false;
 			FormChangeDetected=false;
@@ -731,7 +730,7 @@ namespace TimeTrackerNet {
 			// One tick adds TimerIncrement minutes expressed as hours. With the default of 3
 			// minutes, each tick adds 3 / 60 = 0.05 Hr, and the interval becomes 3 * 60000 =
 			// 180000 ms, the same as the designer value.
-			this.TimerDisplayIncrement = (float)this.TimerIncrement / (float)60;
+			this.TimerDisplayIncrement = (float)this.TimerIncrement / 60;
 			this.timer1.Interval = this.TimerIncrement * 60000; //60 sec per minute; 1000 milliseconds per second
 
 			string strDBpath = this.UserAppDataPath + "\\" + this.DatabaseFilename;
