@@ -405,22 +405,22 @@ namespace TimeTrackerNet {
 				MessageBox.Show("DataSet has uncommitted changed.");
 			}
 			int X,Y;
-			bool FormMinimsed;
+			bool FormMinimised;
 			bool FormChangeDetected;
 			string strFilename;
 
 			X = this.Location.X;
 			Y = this.Location.Y;
-			FormMinimsed=false;
+			FormMinimised=false;
 			FormChangeDetected=false;
 			// Read the file again, so that settings saved by frmConfig are kept.
 			this.ConfigXML.Load(this.UserAppDataPath + "\\" + this.UserFilesArray[0]);
 
 			if (this.WindowState == FormWindowState.Minimized) {
-				FormMinimsed = true;
+				FormMinimised = true;
 			}
 
-			if (!FormMinimsed) {
+			if (!FormMinimised) {
 				// The position is saved only when the form is not minimized, because a minimized
 				// window's Location is not its restored position.
 				if (this.StartupXPosition!=X) {
@@ -434,9 +434,9 @@ namespace TimeTrackerNet {
 					FormChangeDetected = true;
 				}
 			}
-			if (this.StartupMinimized!=FormMinimsed){
+			if (this.StartupMinimized!=FormMinimised){
 				//save the minimised/maximised status
-				this.ConfigXML.SelectSingleNode("/TimeTrackerNet/Startup/Form").Attributes.GetNamedItem("Minimised").Value = FormMinimsed.ToString();
+				this.ConfigXML.SelectSingleNode("/TimeTrackerNet/Startup/Form").Attributes.GetNamedItem("Minimised").Value = FormMinimised.ToString();
 				FormChangeDetected = true;
 			}
 
